@@ -1,0 +1,7 @@
+namespace Renvevo.Client.Domain.Logs
+{
+    public interface IJyLogService
+    {
+        void Operate(string userName, EnumLogType logType);
+    }
+}

@@ -1,0 +1,6 @@
+namespace Renvevo.Client.SysOper.Repositories
+{
+    public class UserRepository
+    {
+    }
+}
