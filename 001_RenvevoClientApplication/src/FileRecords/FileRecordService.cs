@@ -65,7 +65,7 @@ namespace Renvevo.Client.Application.FileRecords
                 TraceId = wrapResult.TraceId,
                 Checksum = checksum,
                 FileFullName = savePath,
-                FileType = EnumFileType.文件来源_完税凭证识别,
+                FileType = EnumFileType.TaxPaymentVoucher,
                 ResultMsg = wrapResult.Message,
                 ResultCode = wrapResult.Code,
                 UseCount = 0
@@ -98,7 +98,7 @@ namespace Renvevo.Client.Application.FileRecords
                 TraceId = wrapResult.TraceId,
                 Checksum = checksum,
                 FileFullName = fileInfo.FullName,
-                FileType = EnumFileType.文件来源_完税凭证识别,
+                FileType = EnumFileType.TaxPaymentVoucher,
                 ResultMsg = wrapResult.Message,
                 ResultCode = wrapResult.Code,
                 UseCount = 0
