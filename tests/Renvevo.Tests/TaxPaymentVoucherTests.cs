@@ -39,7 +39,20 @@ namespace Renvevo.Tests
             Assert.Equal(new[] { normal }, Nos(new TaxPaymentVoucherQueryDto { TaxPayer = payer, InOutDateE = new DateTime(2024, 4, 1) }));
             Assert.Equal(new[] { social }, Nos(new TaxPaymentVoucherQueryDto { No = " " + social.Substring(4) + " " }));
             Assert.Equal(2000m, _vouchers.GetAmount(new TaxPaymentVoucherQueryDto { TaxPayer = payer, Nos = new List<string> { income } }));
-            Assert.Equal(1, _vouchers.GetList(new TaxPaymentVoucherQueryDto { TaxPayer = payer }, 2, 2).Data!.Count);
+            Assert.Single(_vouchers.GetList(new TaxPaymentVoucherQueryDto { TaxPayer = payer }, 2, 2).Data!);
+        }
+
+        [Fact]
+        public void SaveWritesAllVouchersOrNone()
+        {
+            List<TaxPaymentVoucher> stored = TaxPaymentVoucher.ToObj(new JArray(Voucher(NewNo("1"), "事务测试")));
+            Assert.True(_vouchers.Save(stored));
+            string no = NewNo("1");
+            List<TaxPaymentVoucher> again = TaxPaymentVoucher.ToObj(new JArray(Voucher(no, "事务测试", inOutDates: "2024-03-05")));
+            again.AddRange(stored);
+
+            Assert.False(_vouchers.Save(again));
+            Assert.Equal(0, _vouchers.GetCount(new TaxPaymentVoucherQueryDto { No = no }));
         }
 
         [Fact]
