@@ -28,6 +28,7 @@ namespace Renvevo.Tests
             Assert.False(_files.SaveTaxPaymentFileData(new ImportTaxPaymentVoucher { FullFileName = file + ".missing", OcrData = import.OcrData }));
             Assert.True(_files.SaveTaxPaymentFileData(import));
             Assert.False(_files.SaveTaxPaymentFileData(import));
+            Assert.False(_files.ExtractTaxPaymentData(file).Success);
 
             string checksum = Convert.ToHexStringLower(MD5.HashData(File.ReadAllBytes(file)));
             FileRecord record = _files.GetFileByChecksum(checksum);

@@ -65,6 +65,7 @@ namespace Renvevo.Tests
             int count = _vouchers.Import(new List<ImportTaxPaymentVoucher>
             {
                 new ImportTaxPaymentVoucher { No = "", FullFileName = file, OcrData = OcrData(traceId, Voucher(no, "导入测试")) },
+                new ImportTaxPaymentVoucher { No = NewNo("1"), FullFileName = file, OcrData = OcrData(traceId) },
                 new ImportTaxPaymentVoucher { No = stored, FullFileName = file, OcrData = OcrData(traceId, Voucher(stored, "导入测试")) },
                 new ImportTaxPaymentVoucher { No = no, FullFileName = file, TraceId = traceId, OcrData = OcrData(traceId, Voucher(no, "导入测试", inOutDates: "2024-03-05")) }
             });
@@ -102,7 +103,9 @@ namespace Renvevo.Tests
         {
             string no = NewNo("4");
             JObject recognized = Voucher(no, "查验测试", "¥300.00", "2024-03-10", "2024-03-05");
-            Assert.Equal(200, _vouchers.Send(new JrOcrUploadInput { FileBase64 = Convert.ToBase64String(File.ReadAllBytes(WriteFile(new JArray(recognized).ToString()))) }).code);
+            JObject withoutItems = Voucher(NewNo("1"), "查验测试");
+            withoutItems.Remove("Items");
+            Assert.Equal(200, _vouchers.Send(new JrOcrUploadInput { FileBase64 = Convert.ToBase64String(File.ReadAllBytes(WriteFile(new JArray(recognized, withoutItems).ToString()))) }).code);
 
             Assert.NotEqual(200, _vouchers.Verify(new JrVerifyInput { No = no, TaxNo = "91310115MA1K4LXX99" }).code);
             var verified = _vouchers.Verify(new JrVerifyInput { No = no, TaxNo = "91310115MA1K4LXX01", TotalAmt = "300.00叁佰元整" });
@@ -113,6 +116,7 @@ namespace Renvevo.Tests
             Assert.Equal("300.00", voucher.TotalAmt);
             Assert.Equal("国家税务总局上海市浦东新区税务局第一税务所", voucher.RespTaxOffice);
             Assert.Equal(new DateTime(2024, 3, 5), Assert.Single(voucher.Items).InOutDate);
+            Assert.Empty(TaxPaymentVoucher.ToObj(_vouchers.Verify(new JrVerifyInput { No = withoutItems.Value<string>("No"), TaxNo = "91310115MA1K4LXX01" }).result!).Items);
         }
     }
 }

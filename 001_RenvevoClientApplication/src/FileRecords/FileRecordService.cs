@@ -83,7 +83,7 @@ namespace Renvevo.Client.Application.FileRecords
             FileRecordRepository fileRecordRepository = new FileRecordRepository();
             FileRecord fileHistory = fileRecordRepository.IsFileExists(checksum);
             if (fileHistory != null)
-                return WrapResult<FileRecord>.IsFail($"文件已经被导入过，其对应的完税凭证号为：{fileHistory.Vouchers.FirstOrDefault()?.No}", null);
+                return WrapResult<FileRecord>.IsFail($"文件已经被导入过，其对应的完税凭证号为：{fileHistory.Vouchers?.FirstOrDefault()?.No}", null);
             FileInfo fileInfo = new FileInfo(file);
             DateTime now = DateTime.Now;
             string savePath = GetUserFileSavePath(checksum + fileInfo.Extension);

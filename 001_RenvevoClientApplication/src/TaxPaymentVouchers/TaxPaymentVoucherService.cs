@@ -101,7 +101,7 @@ namespace Renvevo.Client.Application.TaxPaymentVouchers
                     continue;
                 }
 
-                var parsedData = ParseData(item.OcrData)?.Data?.Data?.First();
+                var parsedData = ParseData(item.OcrData)?.Data?.Data?.FirstOrDefault();
                 if (parsedData == null)
                 {
                     LogHelper.WriteLogAsync($"导入失败: 解析数据为空, 文件名: {item.OcrData}", LogType.交易日志);

@@ -110,7 +110,7 @@ namespace Renvevo.Client.Domain.FileRecords
             }
             set
             {
-                Content = JsonConvert.SerializeObject(value);
+                Content = value == null ? null : JsonConvert.SerializeObject(value);
             }
         }
         [SugarColumn(Length = 32)]

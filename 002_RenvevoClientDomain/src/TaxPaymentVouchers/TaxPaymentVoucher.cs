@@ -228,7 +228,7 @@ namespace Renvevo.Client.Domain.TaxPaymentVouchers
             item.VoucherType = TaxPaymentVoucher.GetVoucherType(item.No);
             item.Id = Guid.NewGuid();
             item.Items = new List<TaxPaymentVoucherItem>();
-            foreach (var srcItem in input.TaxProofVerifyItems)
+            foreach (var srcItem in input.TaxProofVerifyItems ?? new List<TaxProofVerifyItem>())
             {
                 TaxPaymentVoucherItem subItem = new TaxPaymentVoucherItem();
                 subItem.VoucherId = item.Id;
