@@ -108,15 +108,15 @@ namespace Renvevo.Client.Application.TaxPaymentVouchers
                     continue;
                 }
 
-                var jarray = JsonConvert.DeserializeObject<WrapResult<TraceWrapResult<JArray>>>(item.OcrData);
+                var resp = JsonConvert.DeserializeObject<WrapResult<TraceWrapResult<JArray>>>(item.OcrData);
 
-                if (jarray == null || jarray.Data == null || jarray.Data.Data == null)
+                if (resp == null || resp.Data == null || resp.Data.Data == null)
                 {
                     LogHelper.WriteLogAsync($"导入失败: 解析数据为空, 文件名: {item.OcrData}", LogType.交易日志);
                     continue;
                 }
 
-                List<TaxPaymentVoucher> taxs = TaxPaymentVoucher.ToObj(jarray.Data.Data);
+                List<TaxPaymentVoucher> taxs = TaxPaymentVoucher.ToObj(resp.Data.Data);
                 foreach (var tax in taxs)
                 {
                     tax.TraceId = item.TraceId;

@@ -21,8 +21,8 @@ namespace Renvevo.SysOper.Repositories
 
         public List<FileRecord> GetList()
         {
-            var bc = DbContext.DB.Queryable<FileRecord>();
-            return bc.ToList();
+            var query = DbContext.DB.Queryable<FileRecord>();
+            return query.ToList();
         }
     }
 }

@@ -55,7 +55,7 @@ namespace Renvevo.SysOper.Repositories
         {
             try
             {
-                var bc = DbContext.DB
+                var query = DbContext.DB
                 .Queryable<TaxPaymentVoucher>()
                 .Includes(x => x.Items)
                 .WhereIF(input.CreateTimeS.HasValue, o => o.CreateTime >= input.CreateTimeS)
@@ -69,7 +69,7 @@ namespace Renvevo.SysOper.Repositories
                     .WhereIF(!string.IsNullOrWhiteSpace(input.TaxPayer), o => o.TaxPayer.Contains(input.TaxPayer.Trim()))
                     .WhereIF(input.Nos != null && input.Nos.Any(), o => input.Nos.Contains(o.No))
                     .WhereIF(input.VoucherTypes != null && input.VoucherTypes.Any(), o => input.VoucherTypes.Contains(o.VoucherType));
-                var list = bc.Select(t => new { TotalAmt = t.TotalAmt }).ToList();
+                var list = query.Select(t => new { TotalAmt = t.TotalAmt }).ToList();
                 decimal amt = 0;
                 try
                 {
