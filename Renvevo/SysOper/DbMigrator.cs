@@ -5,7 +5,6 @@ using Renvevo.Client.Domain.TaxPaymentVouchers;
 using Renvevo.Client.SysOper;
 using Renvevo.Client.SysOper.Repositories;
 using SqlSugar;
-using System.Reflection;
 
 namespace Renvevo.SysOper
 {
@@ -48,25 +47,15 @@ namespace Renvevo.SysOper
         }
         private static void CreateOrUpdateFileRecord()
         {
-            var tableName = GetTableName<FileRecord>();
             DbContext.DB?.CodeFirst.InitTables(typeof(FileRecord));
         }
         private static void CreateOrUpdateTaxPaymentVoucher()
         {
-            var tableName = GetTableName<TaxPaymentVoucher>();
             DbContext.DB?.CodeFirst.InitTables(typeof(TaxPaymentVoucher));
         }
         private static void CreateOrUpdateTaxPaymentVoucherItem()
         {
-            var tableName = GetTableName<TaxPaymentVoucherItem>();
             DbContext.DB?.CodeFirst.InitTables(typeof(TaxPaymentVoucherItem));
-        }
-
-        private static string GetTableName<T>()
-        {
-            var entityType = typeof(T);
-            var tableAttribute = entityType.GetCustomAttribute<SugarTable>();
-            return tableAttribute != null ? tableAttribute.TableName : entityType.Name + "s";
         }
     }
 }
