@@ -60,7 +60,7 @@ namespace Renvevo.Client.Domain.Orders
         }
 
         /// <summary>
-        /// 某日期までしか取得できない
+        /// 只能在某日期之前获取数据
         /// </summary>
         public DateTime? BeforeDate
         {
